@@ -16,9 +16,9 @@ namespace Dorretix
         }
 
         /// <summary>
-        /// Time is clamped to 0..1 and used as Clip's normalized time, with layer -1 picking the
-        /// first state of that name; any value of 1 or more shows the last frame. Nothing happens
-        /// without an Animator.
+        /// Time is in seconds from the clip start; divided by Clip's length and clamped to 0..1 it
+        /// is Clip's normalized time, with layer -1 picking the first state of that name, so any
+        /// time past Clip's length shows the last frame. Nothing happens without an Animator.
         /// </summary>
         void SetAtTime(double time)
         {
@@ -27,7 +27,7 @@ namespace Dorretix
                 return;
             }
 
-            ExposedAnimator.Play(Clip.name, -1, Mathf.Clamp01((float)time));
+            ExposedAnimator.Play(Clip.name, -1, Mathf.Clamp01((float)time / Clip.length));
         }
 
         public override void OnStart(IExposedPropertyTable resolver)
@@ -53,7 +53,7 @@ namespace Dorretix
 
         /// <summary>
         /// duration here is the asset's clip length, not a parameter; after clamping, any length of
-        /// 1 or more lands on normalized time 1.
+        /// at least Clip's length lands on normalized time 1.
         /// </summary>
         public override void OnEnd(IExposedPropertyTable resolver, double time)
         {

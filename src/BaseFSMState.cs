@@ -3,11 +3,6 @@ using UnityEngine;
 
 namespace Dorretix
 {
-    public interface IFSMParameters
-    {
-        void Reset();
-    }
-
     /// <summary>
     /// A state belongs to an owner of type FSMOwnerType and is identified by an enum value. The
     /// internal constructor and internal abstract members mean only types in this assembly can

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Sprites;
-using UnityEngine.Rendering;
 
 namespace Dorretix
 {

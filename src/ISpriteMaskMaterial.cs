@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.U2D;
 using UnityEngine.UI;
-using UnityEngine.Rendering;
 using UnityEngine.Sprites;
 
 namespace Dorretix
@@ -43,6 +42,8 @@ namespace Dorretix
 
         private void Init()
         {
+            m_SpriteRenderer = GetComponent<SpriteRenderer>();
+            m_Sprite = m_SpriteRenderer.sprite;
             int textureWidth = m_Sprite.texture.width;
             int textureHeight = m_Sprite.texture.height;
 			

@@ -17,10 +17,15 @@ namespace Dorretix
 
         private void Update()
         {
-            // Latches once the director is seen playing and never resets here.
+            // Latches once the director is seen playing and never resets here; once the latched
+            // director stops playing, the application quits.
             if (!this.IsPlaying && m_Timeline.state == PlayState.Playing)
             {
                 IsPlaying = true;
+            }
+            else if (this.IsPlaying && m_Timeline.state != PlayState.Playing)
+            {
+                Application.Quit();
             }
         }
     }
