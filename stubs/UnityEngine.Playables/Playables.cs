@@ -117,6 +117,7 @@ namespace UnityEngine.Playables
         public abstract Playable CreatePlayable(PlayableGraph graph, GameObject owner);
     }
 
+    // Plays from its current time, which the host may set before Play.
     public class PlayableDirector : Behaviour, IExposedPropertyTable
     {
         private readonly Dictionary<string, Object> m_References = new Dictionary<string, Object>();
@@ -132,7 +133,6 @@ namespace UnityEngine.Playables
             m_Graph = new PlayableGraph(this);
             playableAsset.CreatePlayable(m_Graph, gameObject);
             m_GraphStarted = false;
-            time = 0;
             state = PlayState.Playing;
         }
 
