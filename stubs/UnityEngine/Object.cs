@@ -71,6 +71,7 @@ namespace UnityEngine
                 foreach (var component in gameObject.m_Components.ToArray())
                 {
                     component.OnDestroyed();
+                    component.m_Destroyed = true;
                 }
                 gameObject.transform.SetParent(null, false);
                 GameObject.s_Scene.Remove(gameObject);
