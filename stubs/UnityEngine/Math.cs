@@ -100,8 +100,9 @@ namespace UnityEngine
 
         public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0);
         public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
-        public static bool operator ==(Vector4 a, Vector4 b) => a.Equals(b);
-        public static bool operator !=(Vector4 a, Vector4 b) => !a.Equals(b);
+        public static bool operator ==(Vector4 a, Vector4 b) =>
+            (a.x - b.x) * (a.x - b.x) + (a.y - b.y) * (a.y - b.y) + (a.z - b.z) * (a.z - b.z) + (a.w - b.w) * (a.w - b.w) < 1e-10f;
+        public static bool operator !=(Vector4 a, Vector4 b) => !(a == b);
 
         public override bool Equals(object other) => other is Vector4 v && x == v.x && y == v.y && z == v.z && w == v.w;
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);
@@ -162,7 +163,7 @@ namespace UnityEngine
 
         public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
         public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
-        public static bool operator ==(Color a, Color b) => ((Vector4)a).Equals(b);
+        public static bool operator ==(Color a, Color b) => ((Vector4)a).Equals((Vector4)b);
         public static bool operator !=(Color a, Color b) => !(a == b);
 
         public override bool Equals(object other) => other is Color c && this == c;
