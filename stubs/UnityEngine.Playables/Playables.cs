@@ -13,7 +13,6 @@ namespace UnityEngine.Playables
 
     public struct FrameData
     {
-        public float deltaTime { get; internal set; }
     }
 
     public interface IPropertyCollector
@@ -172,7 +171,7 @@ namespace UnityEngine.Playables
             m_Graph.Nodes[0].Time = time;
             foreach (var node in m_Graph.Nodes.ToArray())
             {
-                node.Behaviour?.ProcessFrame(new Playable { m_Node = node }, new FrameData { deltaTime = deltaTime }, null);
+                node.Behaviour?.ProcessFrame(new Playable { m_Node = node }, new FrameData(), null);
             }
             if (time >= playableAsset.duration)
             {
@@ -187,7 +186,5 @@ namespace UnityEngine.Playables
             idValid = m_References.TryGetValue(id.ToString(), out var value);
             return value;
         }
-
-        public void ClearReferenceValue(PropertyName id) => m_References.Remove(id.ToString());
     }
 }

@@ -24,7 +24,6 @@ namespace UnityEngine.Timeline
         public double duration { get; set; }
         public double end => start + duration;
         public Object asset { get; set; }
-        public string displayName { get; set; }
     }
 
     public abstract class TrackAsset : PlayableAsset
@@ -34,7 +33,7 @@ namespace UnityEngine.Timeline
         public TimelineClip CreateClip<T>() where T : PlayableAsset, new()
         {
             var asset = new T();
-            var clip = new TimelineClip { asset = asset, displayName = typeof(T).Name, duration = double.IsInfinity(asset.duration) ? 5.0 : asset.duration };
+            var clip = new TimelineClip { asset = asset, duration = double.IsInfinity(asset.duration) ? 5.0 : asset.duration };
             m_Clips.Add(clip);
             return clip;
         }
@@ -81,8 +80,6 @@ namespace UnityEngine.Timeline
             m_Tracks.Add(track);
             return track;
         }
-
-        public IEnumerable<TrackAsset> GetOutputTracks() => m_Tracks.ToArray();
 
         public override double duration
         {

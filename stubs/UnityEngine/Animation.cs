@@ -31,18 +31,16 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal AnimatorStateInfo(int shortNameHash, float normalizedTime, bool loop, float length)
+        internal AnimatorStateInfo(int shortNameHash, float normalizedTime, bool loop)
         {
             this.shortNameHash = shortNameHash;
             this.normalizedTime = normalizedTime;
             this.loop = loop;
-            this.length = length;
         }
 
         public int shortNameHash { get; }
         public float normalizedTime { get; }
         public bool loop { get; }
-        public float length { get; }
 
         public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
     }
@@ -91,7 +89,7 @@ namespace UnityEngine
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-            m_Clip == null ? default : new AnimatorStateInfo(StringToHash(m_Clip.name), m_NormalizedTime, m_Clip.isLooping, m_Clip.length);
+            m_Clip == null ? default : new AnimatorStateInfo(StringToHash(m_Clip.name), m_NormalizedTime, m_Clip.isLooping);
 
         public void Update(float deltaTime)
         {

@@ -49,20 +49,9 @@ namespace UnityEngine
         public static object FromJson(string json, Type type) => JsonSerializer.Deserialize(json, type, s_Options);
     }
 
-    public enum TouchPhase
-    {
-        Began,
-        Moved,
-        Stationary,
-        Ended,
-        Canceled
-    }
-
     public struct Touch
     {
         public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     public static class Input
@@ -93,7 +82,6 @@ namespace UnityEngine
     {
         void SetReferenceValue(PropertyName id, Object value);
         Object GetReferenceValue(PropertyName id, out bool idValid);
-        void ClearReferenceValue(PropertyName id);
     }
 
     public struct ExposedReference<T> where T : Object

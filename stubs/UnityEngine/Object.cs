@@ -54,8 +54,6 @@ namespace UnityEngine
             return copy;
         }
 
-        public static T Instantiate<T>(T original) where T : Object => Instantiate(original, null);
-
         public static void Destroy(Object obj)
         {
             if (IsNull(obj))
@@ -184,7 +182,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
     }
 
     public sealed class GameObject : Object

@@ -33,7 +33,6 @@ namespace UnityEngine
         public float GetFloat(int nameID) => m_Floats.TryGetValue(nameID, out float value) ? value : 0f;
         public void SetVector(int nameID, Vector4 value) => m_Vectors[nameID] = value;
         public Vector4 GetVector(int nameID) => m_Vectors.TryGetValue(nameID, out Vector4 value) ? value : Vector4.zero;
-        public bool isEmpty => m_Floats.Count == 0 && m_Vectors.Count == 0;
 
         internal void CopyTo(MaterialPropertyBlock target)
         {
@@ -203,7 +202,6 @@ namespace UnityEngine
 
         private State m_State = State.Playing;
 
-        public bool isPlaying => m_State == State.Playing;
         public bool isPaused => m_State == State.Paused;
         public bool isStopped => m_State == State.Stopped;
 
