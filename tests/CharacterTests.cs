@@ -137,6 +137,7 @@ namespace Dorretix.Tests
 
         public override void Begin(bool useDefaultParameters)
         {
+            SuperFSM.Log.Add("rising");
             Owner.PlayAnimation(HeroAnimation.Leap);
         }
 
@@ -187,6 +188,7 @@ namespace Dorretix.Tests
             RunFrames(1);
             Assert.True(m_Hero.IsInContext(HeroContext.Jump));
             Assert.True(m_Hero.CameFrom(HeroContext.Idle, IdleSubState.Looking));
+            Assert.Equal("rising", m_Hero.Log[3]);
             Assert.True(m_Hero.IsPlayingAnimation(HeroAnimation.Leap));
             // The jump started on the frame its sub-state synchronised to, then played one frame.
             Assert.Equal(4, m_Hero.GetCurrentFrameAs(HeroAnimation.Leap));
