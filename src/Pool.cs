@@ -41,17 +41,14 @@ namespace Dorretix
         /// </summary>
         public void ReleaseItem(T item)
         {
-            if (PerformanceUtils.RemoveElement(m_UsedItems, item))
-            {
-                m_AvailableItems.Push(item);
-            }
+            TryReleaseItem(item);
         }
 
         public bool TryReleaseItem(object item)
         {
-            if (item is T typedItem && m_UsedItems.Contains(typedItem))
+            if (item is T typedItem && PerformanceUtils.RemoveElement(m_UsedItems, typedItem))
             {
-                ReleaseItem(typedItem);
+                m_AvailableItems.Push(typedItem);
                 return true;
             }
             return false;
