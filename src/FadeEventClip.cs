@@ -79,8 +79,8 @@ namespace Dorretix
 
         public override void OnEnd(IExposedPropertyTable resolver, double time)
         {
-            // Does not resolve references, so it changes nothing if neither OnStart nor
-            // OnInstantEnd ran before.
+            // Resolves references itself, since a clip jumped over gets OnEnd without OnStart.
+            CacheExposedReferences(resolver);
             SetAlpha(TargetAlpha);
             base.OnEnd(resolver, time);
         }

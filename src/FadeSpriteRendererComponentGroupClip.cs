@@ -76,7 +76,9 @@ namespace Dorretix
 
         public override void OnEnd(IExposedPropertyTable resolver, double time)
         {
-            // Forces the final values, since the last update frame can land short of t = 1.
+            // Forces the final values, since the last update frame can land short of t = 1; the
+            // group is resolved here too, since a clip jumped over gets OnEnd without OnStart.
+            CacheExposedReferences(resolver, Targets, ref ExposedSpriteGroup);
             UpdateProperties(1);
 
             base.OnEnd(resolver, time);
@@ -84,7 +86,7 @@ namespace Dorretix
 
         void UpdateProperties(float t)
         {
-            // Nothing is applied until a start or instant end has cached the group.
+            // Nothing is applied until a start or end has cached the group.
             if(ExposedSpriteGroup == null)
             {
                 return;

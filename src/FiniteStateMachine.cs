@@ -192,6 +192,7 @@ namespace Dorretix
                 TryResetParametersForAllStates();
             }
 
+            PreviousState = null;
             CurrentState = states[DefaultInitialState];
         }
     }

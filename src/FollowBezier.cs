@@ -80,15 +80,14 @@ namespace Dorretix
         {
             m_Progress += m_SpeedOnCurve * Utils.DeltaTime;
 
-            // A closed curve wraps around, so 1.05 becomes 0.05. It wraps only once per frame, so
-            // a step larger than 1 leaves progress out of range.
+            // A closed curve wraps around, so 1.05 becomes 0.05, however large the step.
             if (m_Bezier.close)
             {
-                if (m_Progress > 1)
+                while (m_Progress > 1)
                 {
                     m_Progress -= 1;
                 }
-                else if (m_Progress < 0)
+                while (m_Progress < 0)
                 {
                     m_Progress += 1;
                 }

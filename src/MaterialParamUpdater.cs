@@ -84,7 +84,7 @@ namespace Dorretix
 
             m_Timer.Stop();
             // Remaining time from the last start to be reverted, is equals to elapsed time
-            float remainingTime = m_Timer.GetDuration();
+            float remainingTime = m_Duration;
 
             // Swap means ProgressRatio is almost 1. Correct that to 0
             m_ProgressRatio = Mathf.Clamp01(1.0f - m_ProgressRatio);

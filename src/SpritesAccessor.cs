@@ -47,7 +47,7 @@ namespace Dorretix
             /// <summary>
             /// Reapplies consecutive orders from the group's current base, closing gaps left by
             /// inserts and removals. The base is the first sprite's order, or with no sprites the
-            /// last particle system's order; an empty group is left untouched.
+            /// order the sprites would start at; an empty group is left untouched.
             /// </summary>
             public void Refresh(bool addParticlesFirst)
             {
@@ -58,7 +58,7 @@ namespace Dorretix
                 }
                 else if (ParticleSystems.Count > 0)
                 {
-                    lowestSortingOrder = ParticleSystems[ParticleSystems.Count - 1].Renderer.sortingOrder;
+                    lowestSortingOrder = addParticlesFirst ? ParticleSystems[ParticleSystems.Count - 1].Renderer.sortingOrder + 1 : ParticleSystems[0].Renderer.sortingOrder;
                 }
                 else
                 {
@@ -371,6 +371,7 @@ namespace Dorretix
             if (UpdatesExternalAlpha)
             {
                 accessor.SetAlpha(1f);
+                accessor.SetParticlesAlpha(1f);
             }
         }
 

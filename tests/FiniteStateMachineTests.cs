@@ -128,6 +128,8 @@ namespace Dorretix.Tests
             Assert.False(m_Fsm.CameFrom(Door.Open, Swing.Opening));
             // Leaving the context reset its sub-machine to its default sub-state.
             Assert.Equal((int)Swing.Opening, m_Fsm.GetCurrentSubStatePerState(Door.Open));
+            m_Fsm.GoTo(Door.Open);
+            Assert.False(open.HasPreviousSubState());
         }
 
         [Fact]

@@ -82,6 +82,18 @@ namespace Dorretix.Tests
             Assert.Equal(new Vector4(1, 2, 3, 4), backTop.material.GetVector(kGlow));
             Assert.False(backTop.enabled);
             Assert.True(frontFx.System.isStopped);
+
+            // With no sprites, Refresh keeps the particles where they are.
+            var fxOnly = new GameObject("FxOnly").AddComponent<SpritesAccessor>();
+            ParticleSystemAccessor[] fx = { NewParticles(), NewParticles(), NewParticles(), NewParticles() };
+            fxOnly.AddMostBackParticle(fx[0]);
+            fxOnly.AddMostBackParticle(fx[1]);
+            fxOnly.AddMostFrontParticle(fx[2]);
+            fxOnly.AddMostFrontParticle(fx[3]);
+            fxOnly.SetSortingOrder(50, 10);
+            fxOnly.Refresh();
+            fxOnly.Refresh();
+            Assert.Equal(new[] { 8, 9, 50, 51 }, System.Array.ConvertAll(fx, p => p.Renderer.sortingOrder));
         }
 
         [Fact]
@@ -92,7 +104,9 @@ namespace Dorretix.Tests
             var fxParticles = NewParticles();
             var nested = new GameObject("Nested").AddComponent<SpritesAccessor>();
             var nestedSprite = NewSprite();
+            var nestedParticles = NewParticles();
             nested.AddMostFrontSprite(nestedSprite);
+            nested.AddMostFrontParticle(nestedParticles);
             m_Accessor.AddExternalFXSprite(fxSprite);
             m_Accessor.AddExternalFXParticleSystem(fxParticles);
             m_Accessor.AddExternalSpritesAccessor(nested);
@@ -112,6 +126,10 @@ namespace Dorretix.Tests
             Engine.SetField(m_Accessor, "m_AlphaAffectsParticles", true);
             m_Accessor.SetAlpha(0.7f);
             Assert.Equal(0.7f, fxParticles.Renderer.GetMaterialAlpha());
+            Assert.Equal(0.7f, nestedParticles.Renderer.GetMaterialAlpha());
+            m_Accessor.RemoveExternalSpritesAccessor(nested);
+            Assert.Equal(1f, nestedSprite.GetMaterialAlpha());
+            Assert.Equal(1f, nestedParticles.Renderer.GetMaterialAlpha());
 
             m_Accessor.RemoveExternalFXSprite(fxSprite);
             Assert.Equal(Color.white, fxSprite.color);
@@ -146,6 +164,12 @@ namespace Dorretix.Tests
             glow.Update();
             Assert.Equal(0.25f, m_Accessor.GetMaterialFloat(kGlow), 3);
             Assert.Equal(0f, glow.Target);
+            // Reverting a zero-duration start takes no time either.
+            glow.Start(1f, 0f, 0f);
+            glow.RevertState();
+            Engine.Step(0.25f);
+            glow.Update();
+            Assert.Equal(1f, m_Accessor.GetMaterialFloat(kGlow));
 
             vector.Start(new Vector3(1, 2, 3), 0f);
             Assert.True(vector.Update());

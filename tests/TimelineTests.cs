@@ -106,6 +106,28 @@ namespace Dorretix.Tests
         }
 
         [Fact]
+        public void FadeClipsJumpedOverLandOnTheirEndValues()
+        {
+            var renderer = new GameObject("Sprite").AddComponent<SpriteRenderer>();
+            var sprite = new GameObject("Grouped").AddComponent<SpriteRenderer>();
+            var group = new GameObject("Group").AddComponent<SpriteRendererComponentGroup>();
+            group.Elements = new List<SpriteRenderer> { sprite };
+            var fade = AddClip<FadeEventClip, FadeEventTrack>(0.3, 0.15);
+            fade.Target.exposedName = "target";
+            fade.InitialAlpha = 0.9f;
+            fade.TargetAlpha = 0.2f;
+            var groupFade = AddClip<FadeSpriteRendererComponentGroupClip, SpriteRendererComponentGroupEventTrack>(0.3, 0.15);
+            groupFade.Targets.exposedName = "group";
+            groupFade.FadeMaterialAlpha = true;
+            groupFade.TargetMaterialAlpha = 0.25f;
+            Play(0, ("target", renderer), ("group", group));
+
+            RunFrames(3, 0.25f);
+            Assert.Equal(0.2f, Alpha(renderer));
+            Assert.Equal(0.25f, sprite.GetMaterialAlpha());
+        }
+
+        [Fact]
         public void ClipBehaviourStartsUpdatesAndEnds()
         {
             var passed = AddClip<RecordingClip, RecordingTrack>(0.5, 0.5);

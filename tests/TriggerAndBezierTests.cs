@@ -144,6 +144,9 @@ namespace Dorretix.Tests
             Assert.Equal(4f, follow.transform.position.y, 3);
             Vector3 facing = follow.transform.right;
             Assert.Equal(facing.x, facing.y, 3);
+            // A step of more than one whole turn still wraps into the curve: 0.2 + 2.1 is 0.3.
+            RunFrames(1, 3.5f);
+            Assert.Equal(6f, follow.transform.position.y, 3);
         }
 
         [Fact]

@@ -31,6 +31,10 @@ namespace UnityEngine
             return new Bounds((min + max) * 0.5f, max - min);
         }
 
+        // Unity's 2D physics ignores depth, so only x and y are compared.
+        private static bool Overlap2D(Bounds a, Bounds b) =>
+            a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.y <= b.max.y && a.max.y >= b.min.y;
+
         internal static void SendTriggerMessages()
         {
             var colliders = new List<Collider2D>();
@@ -46,7 +50,7 @@ namespace UnityEngine
             {
                 foreach (var other in colliders)
                 {
-                    if (trigger.isTrigger && other.gameObject != trigger.gameObject && trigger.bounds.Intersects(other.bounds))
+                    if (trigger.isTrigger && other.gameObject != trigger.gameObject && Overlap2D(trigger.bounds, other.bounds))
                     {
                         touching.Add((trigger, other));
                     }
