@@ -24,9 +24,6 @@ namespace Dorretix
             m_IsStarted = true;
         }
 
-        /// <summary>
-        /// Keeps the duration, so GetDuration still reports the last one.
-        /// </summary>
         public void Stop()
         {
             m_IsStarted = false;
@@ -40,11 +37,6 @@ namespace Dorretix
         public bool IsElapsed()
         {
             return m_IsStarted && Utils.Time - m_StartTime >= m_Duration;
-        }
-
-        public float GetDuration()
-        {
-            return m_Duration;
         }
 
         public float GetProgressRatio()
