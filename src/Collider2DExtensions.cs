@@ -34,20 +34,25 @@ namespace Dorretix
         public static float GetPercentageCoveredByCircle(this CircleCollider2D circleCollider, Vector3 center, float radius)
         {
             Vector3 circleColliderCenter = circleCollider.bounds.center;
+            // The bounds are in world space, so their extent is the radius scaled by the transform.
+            float colliderRadius = circleCollider.bounds.extents.x;
 
             float dx = center.x - circleColliderCenter.x;
             float dy = center.y - circleColliderCenter.y;
 
-            float centerDist = radius - circleCollider.radius;
-            float maxDist = radius + circleCollider.radius;
+            float centerDist = radius - colliderRadius;
+            float maxDist = radius + colliderRadius;
 
             float sqDist = dx * dx + dy * dy;
 
-            // The squared test reads as distance <= |radius - collider radius|. It returns 1 when
-            // either circle lies wholly inside the other.
+            // A circle smaller than the collider covers at most its own share of the collider's area.
+            float maxCoverage = Mathf.Min(1.0f, (radius * radius) / (colliderRadius * colliderRadius));
+
+            // The squared test reads as distance <= |radius - collider radius|: either circle lies
+            // wholly inside the other.
             if (sqDist <= (centerDist * centerDist))
             {
-                return 1.0f;
+                return maxCoverage;
             }
             else if (sqDist > (maxDist * maxDist))
             {
@@ -56,17 +61,17 @@ namespace Dorretix
 
             // get r1 as the bigger of the two radii
             float r1 = radius;
-            float r2 = circleCollider.radius;
+            float r2 = colliderRadius;
 
             if (r2 > r1)
             {
-                r1 = circleCollider.radius;
+                r1 = colliderRadius;
                 r2 = radius;
             }
 
-            // Falls linearly from 1 at distance r1 - r2 to 0 at r1 + r2. With r1 = 2, r2 = 1 and
-            // distance 1.5, this gives 1 - 0.5 / 2 = 0.75.
-            return Mathf.Clamp01(1.0f - ((Mathf.Sqrt(sqDist) - (r1 - r2)) / (2 * r2)));
+            // Falls linearly from maxCoverage at distance r1 - r2 to 0 at r1 + r2. With a circle of
+            // radius 2, a collider of radius 1 and distance 1.5, this gives 1 - 0.5 / 2 = 0.75.
+            return maxCoverage * Mathf.Clamp01(1.0f - ((Mathf.Sqrt(sqDist) - (r1 - r2)) / (2 * r2)));
         }
 
         /// <summary>
@@ -109,7 +114,7 @@ namespace Dorretix
 
             for (int i = 0; i < points.Length; ++i)
             {
-                Vector3 p = polygonCollider.transform.TransformPoint(points[i]);
+                Vector3 p = polygonCollider.transform.TransformPoint(points[i] + polygonCollider.offset);
                 if (Vector3.SqrMagnitude(center - p) < radius * radius)
                 {
                     result++;
@@ -145,9 +150,12 @@ namespace Dorretix
 
         public static bool IsFullyCoveredByCircle(this CircleCollider2D circleCollider, Vector3 center, float radius)
         {
+            // The world-space radius, scaled by the transform.
+            float colliderRadius = circleCollider.bounds.extents.x;
+
             // A larger collider cannot fit. This check also keeps centerDist non-negative, so the
             // squared comparison below holds.
-            if (circleCollider.radius > radius)
+            if (colliderRadius > radius)
             {
                 return false;
             }
@@ -158,7 +166,7 @@ namespace Dorretix
             float dx = center.x - circleColliderCenter.x;
             float dy = center.y - circleColliderCenter.y;
 
-            float centerDist = radius - circleCollider.radius;
+            float centerDist = radius - colliderRadius;
 
 
             // Inclusive comparison: a collider touching the circle from inside still counts as
@@ -202,7 +210,7 @@ namespace Dorretix
 
             for (int i = 0; i < points.Length; ++i)
             {
-                Vector3 p = polygonCollider.transform.TransformPoint(points[i]);
+                Vector3 p = polygonCollider.transform.TransformPoint(points[i] + polygonCollider.offset);
                 if (Vector3.SqrMagnitude(center - p) > radius * radius)
                 {
                     return false;
@@ -238,7 +246,8 @@ namespace Dorretix
         {
             Vector3 circleColliderCenter = circleCollider.bounds.center;
 
-            float maxDist = radius + circleCollider.radius;
+            // The bounds' extent is the collider's radius in world space.
+            float maxDist = radius + circleCollider.bounds.extents.x;
             // Strict comparison: circles that only touch do not intersect.
             return Vector3.SqrMagnitude(center - circleColliderCenter) < maxDist * maxDist;
 
@@ -270,7 +279,7 @@ namespace Dorretix
           
             for (int i = 0; i < points.Length; ++i)
             {
-                Vector3 p = polygonCollider.transform.TransformPoint(points[i]);
+                Vector3 p = polygonCollider.transform.TransformPoint(points[i] + polygonCollider.offset);
                 if (Vector3.SqrMagnitude(center - p) < radius * radius)
                 {
                     return true;

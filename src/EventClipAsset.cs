@@ -75,15 +75,12 @@ namespace Dorretix
         public virtual void OnUpdate(IExposedPropertyTable resolver, double currentTime, double duration) { }
 
         /// <summary>
-        /// Resolves only while the cached object is null, so a reference resolved once is reused
-        /// for later calls and graph runs.
+        /// Resolves on every call and keeps the result for the calls that don't resolve, so each
+        /// director, and each new binding, gets its own object.
         /// </summary>
         protected void CacheExposedReferences<T>(IExposedPropertyTable resolver, ExposedReference<T> Obj, ref T exposedObj) where T : UnityEngine.Object
         {
-            if (exposedObj == null)
-            {
-                exposedObj = Obj.Resolve(resolver);
-            }
+            exposedObj = Obj.Resolve(resolver);
         }
     }
 }

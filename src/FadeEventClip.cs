@@ -16,9 +16,13 @@ namespace Dorretix
 
         void CacheExposedReferences(IExposedPropertyTable resolver)
         {
-            if (m_SelfRenderer == null)
+            // Resolved on every call, so another director or binding fades its own renderer; a new
+            // renderer gets its own copy of the block.
+            Renderer target = Target.Resolve(resolver);
+            if (m_SelfRenderer != target)
             {
-                m_SelfRenderer = Target.Resolve(resolver);
+                m_SelfRenderer = target;
+                m_PropertyBlock = null;
             }
             CachePropertyBlock();
         }

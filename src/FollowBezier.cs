@@ -112,7 +112,8 @@ namespace Dorretix
 
             var vectorDirection = transform.position - oldPosition;
 
-            if (m_Orientate)
+            // Without movement there is no direction, so the heading is kept.
+            if (m_Orientate && vectorDirection != Vector3.zero)
             {
                 // Vector3.Angle is unsigned (0 to 180), so the sign comes from y to cover both
                 // directions.

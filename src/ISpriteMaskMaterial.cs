@@ -54,8 +54,10 @@ namespace Dorretix
 			
             Rect spriteRect = m_Sprite.rect;
             // The sprite's outer UVs within its texture let the shader map mask ratios from 0 to 1
-            // onto the sprite region alone.
+            // onto the sprite region alone, packed as (x, y, width, height) like GraphicUtils does.
             Vector4 textureSampleArea = DataUtility.GetOuterUV(m_Sprite);
+            textureSampleArea.z -= textureSampleArea.x;
+            textureSampleArea.w -= textureSampleArea.y;
             m_PropertyBlock.SetVector(ms_SpriteParamsID, textureSampleArea);
         }
         

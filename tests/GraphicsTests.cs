@@ -225,7 +225,7 @@ namespace Dorretix.Tests
             horizontal.SetActive(true);
             RunFrames(1);
 
-            Assert.Equal(new Vector4(0.2f, 0.1f, 0.7f, 0.5f), BlockVector(horizontalRenderer, "_SpriteParams"));
+            Assert.Equal(new Vector4(0.2f, 0.1f, 0.5f, 0.4f), BlockVector(horizontalRenderer, "_SpriteParams"));
             Assert.Equal(new Vector4(0.25f, 1f, 0.5f, 0f), BlockVector(horizontalRenderer, "_HorizontalMask"));
             Assert.Equal(new Vector4(0f, 1f, 0f, 0f), BlockVector(vertical.GetComponent<SpriteRenderer>(), "_VerticalMask"));
 

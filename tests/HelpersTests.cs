@@ -138,6 +138,12 @@ namespace Dorretix.Tests
             Assert.False(circle.IsFullyCoveredByCircle(Vector3.zero, 0.5f));
             Assert.False(circle.IntersectsWithCircle(new Vector3(2, 0), 1f));
             Assert.True(circle.IntersectsWithCircle(new Vector3(1.9f, 0), 1f));
+            // A smaller circle inside covers only its share of the collider's area.
+            Assert.Equal(0.25f, circle.GetPercentageCoveredByCircle(Vector3.zero, 0.5f));
+            // Scaled by 2, the collider has a radius of 2 in world space.
+            circle.transform.localScale = new Vector3(2, 2, 1);
+            Assert.False(circle.IsFullyCoveredByCircle(Vector3.zero, 1.5f));
+            Assert.True(circle.IntersectsWithCircle(new Vector3(2.5f, 0), 1f));
         }
 
         [Fact]

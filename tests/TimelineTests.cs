@@ -88,6 +88,14 @@ namespace Dorretix.Tests
             RunFrames(2, 0.25f);
             Assert.Equal(0f, Alpha(renderer));
             Assert.Equal(PlayState.Paused, m_Director.state);
+
+            // Bound to another renderer and played again, the same asset fades the new one.
+            var other = new GameObject("Other").AddComponent<SpriteRenderer>();
+            m_Director.SetReferenceValue("target", other);
+            m_Director.time = 0;
+            m_Director.Play();
+            RunFrames(1, 0.25f);
+            Assert.Equal(1f, Alpha(other));
         }
 
         [Fact]

@@ -157,7 +157,13 @@ namespace Dorretix.Tests
             var follow = NewFollower(NewCurve(false, Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero), master, other);
             follow.MasterTriggerIdx = 0;
             follow.ChangeSpeedTriggers[0].speed = 1f;
+            follow.m_Orientate = true;
+            follow.m_InitialAngle = 90f;
+            follow.transform.rotation = Quaternion.Euler(0, 0, 90);
             follow.gameObject.SetActive(true);
+            // Not moving on its single-point curve, the follower keeps facing up.
+            RunFrames(1);
+            Assert.Equal(1f, follow.transform.right.y, 3);
             var culprit = follow.GetComponent<Collider2D>();
 
             follow.OnListenedTriggerEnter(master, culprit);
