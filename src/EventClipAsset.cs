@@ -75,8 +75,8 @@ namespace Dorretix
         public virtual void OnUpdate(IExposedPropertyTable resolver, double currentTime, double duration) { }
 
         /// <summary>
-        /// Resolves on every call and keeps the result for the calls that don't resolve, so each
-        /// director, and each new binding, gets its own object.
+        /// Resolves on every call and keeps the result in exposedObj, so each director, and each
+        /// new binding, gets its own object.
         /// </summary>
         protected void CacheExposedReferences<T>(IExposedPropertyTable resolver, ExposedReference<T> Obj, ref T exposedObj) where T : UnityEngine.Object
         {
